@@ -17,6 +17,7 @@ namespace KSoConpeBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKSoConpeWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKSoConpeWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKSoConpeWCF/AS_GetParams", ReplyAction="http://kactus/IKSoConpeWCF/AS_GetParamsResponse")]
