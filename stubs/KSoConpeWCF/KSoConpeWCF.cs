@@ -84,9 +84,9 @@ namespace KSoConpeWCF
             return Sql(sql, pars, -1, out changed);
         }
 
-        private static string Marks(int count)
+        private static string InsertSql(string table, int count)
         {
-            return string.Join(",", Enumerable.Repeat("?", count));
+            return "INSERT INTO " + table + " VALUES (" + string.Join(",", Enumerable.Repeat("?", count)) + ")";
         }
 
         private void CheckLogin()
@@ -135,7 +135,7 @@ namespace KSoConpeWCF
             {
                 try
                 {
-                    Sql("INSERT INTO " + ProviderName + " VALUES (" + Marks(row.Length) + ")", row);
+                    Sql(InsertSql(ProviderName, row.Length), row);
                 }
                 catch (SqliteException)
                 {
@@ -167,7 +167,7 @@ namespace KSoConpeWCF
 
             if (RequestType == 2)
             {
-                sql = "INSERT INTO " + ProviderName + " VALUES (" + Marks(row.Length) + ")";
+                sql = InsertSql(ProviderName, row.Length);
             }
             else if (RequestType == 3)
             {
