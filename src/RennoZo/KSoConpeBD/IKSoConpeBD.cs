@@ -14,7 +14,7 @@ namespace KSoConpeBD
         /// Metodo para asignar los parametros al Appserver
         /// </summary>        
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string appServer, string serviceName);
 
         /// <summary>
         /// Metodo para ejecutar la función login del programa

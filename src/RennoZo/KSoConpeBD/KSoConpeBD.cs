@@ -18,8 +18,8 @@ namespace KSoConpeBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA = null;
-        private string g_valueB = null;
+        private string g_appServer = null;
+        private string g_serviceName = null;
 
         /// <summary>
         /// Apply mechod through that the client request the server for insert, delete or update.
@@ -587,7 +587,7 @@ namespace KSoConpeBD
         private void InicializaServer()
         {
             // Se vuelven a configurar los parametros del appserver 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_appServer, g_serviceName);
             // Se vuelve a loguear porque se perdio la sesión 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
@@ -598,12 +598,12 @@ namespace KSoConpeBD
         /// <summary>
         /// Metodo para asignar los valores del appserver y crear el Channel
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string appServer, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_appServer = appServer;
+            g_serviceName = serviceName;
 
-            com = new ServiceWrapper<IKSoConpeWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKSoConpeWCF>(appServer, serviceName).Channel;
         }
 
         /// <summary>

@@ -10,11 +10,11 @@ namespace KactusDiscovery
         /// <summary>
         /// Constructor de la clase
         /// </summary>
-        /// <param name="valueA">Servidor de aplicaciones: host:puerto</param>
-        /// <param name="valueB">Nombre del servicio</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="appServer">Servidor de aplicaciones: host:puerto</param>
+        /// <param name="serviceName">Nombre del servicio</param>
+        public ServiceWrapper(string appServer, string serviceName)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + appServer + "/" + serviceName));
 
             Channel = factory.CreateChannel();
         }
