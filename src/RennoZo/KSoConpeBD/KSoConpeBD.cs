@@ -305,14 +305,12 @@ namespace KSoConpeBD
         {
             try
             {
-                object[] pDataIN;
                 object[] pDataOUT;
                 int rLoginOK;
 
                 g_data_in = p_data_in;
 
-                pDataIN = (object[])p_data_in;
-                rLoginOK = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                rLoginOK = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return rLoginOK;
             }
@@ -449,11 +447,9 @@ namespace KSoConpeBD
         {
             try
             {
-                object[] PArrPrograma;
                 object[] pDatosOUT;
 
-                PArrPrograma = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(PArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDatosOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDatosOUT);
                 pDataOUT = pDatosOUT;
             }
             catch (FaultException wsfault)
@@ -482,12 +478,7 @@ namespace KSoConpeBD
         {
             try
             {
-                object[] PDataIN;
-
-                PDataIN = (object[])pDataIN;
-
-                int rGenerarRMTOK = com.GenerarRMT(PDataIN);
-                return rGenerarRMTOK;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException wsfault)
             {
@@ -515,10 +506,7 @@ namespace KSoConpeBD
         {
             try
             {
-                object[] PDataIN;
-
-                PDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(PDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException wsfault)
             {
@@ -549,11 +537,9 @@ namespace KSoConpeBD
         {
             try
             {
-                object[] pDatosIN;
                 object[] pDatosOUT;
 
-                pDatosIN = (object[])pDataIN;
-                int rEjecutarSQL = com.EjecutarSQL(pDatosIN, out pDatosOUT, out pStError);
+                int rEjecutarSQL = com.EjecutarSQL((object[])pDataIN, out pDatosOUT, out pStError);
                 pDataOUT = pDatosOUT;
                 return rEjecutarSQL;
             }
